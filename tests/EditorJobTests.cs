@@ -122,6 +122,28 @@ namespace Lomolizer2.Tests
             Assert.False(restored.ApplyVignette);
         }
 
+        [Fact]
+        public void BackKeyDuringSaveSavesNothing()
+        {
+            Open(MakeJpeg(3000, 2000));
+
+            Messenger.Default.Send("save_button_click");
+            _editor.BackKeyPressCommand.Execute(null);
+            WaitForJob();
+
+            Assert.False(Directory.Exists(_library) && Directory.EnumerateFiles(_library).Any());
+            Assert.Null(_editor.Preview);
+        }
+
+        [Fact]
+        public void ActivateWithNothingSavedLeavesTheEditorAsItIs()
+        {
+            Messenger.Default.Send(new NavigationMessage(NavigationMessage.NavigationType.Activate));
+
+            Assert.Null(_editor.Preview);
+            Assert.True(_editor.CanAdjust);
+        }
+
         private void OnCanAdjust(bool canAdjust)
         {
             if (canAdjust)

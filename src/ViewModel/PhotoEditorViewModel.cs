@@ -291,9 +291,11 @@ namespace Lomolizer2.ViewModel
                     _applyVignette = (bool)state["ApplyVignette"];
                 }
 
-                // Initialize reads _fullsizedOriginal; if no buffer was saved and the field is
-                // still null this throws.
-                Initialize();
+                // With no picture saved there is nothing to show, and the editor stays as it is.
+                if (_fullsizedOriginal != null)
+                {
+                    Initialize();
+                }
             }
         }
 
@@ -430,9 +432,12 @@ namespace Lomolizer2.ViewModel
                 , Vignette
                 , ApplyVignette);
 
+            // A cancelled job is marked so for RunWorkerCompleted and saves nothing.
+            e.Cancel = worker.CancellationPending;
+
             // Saving runs on the worker thread too, so the UI is not blocked while the JPEG is
             // written.
-            if (_processingFlag)
+            if (_processingFlag && !e.Cancel)
             {
                 SaveToPictureLibrary();
             }
