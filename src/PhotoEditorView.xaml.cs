@@ -1,9 +1,11 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using GalaSoft.MvvmLight.Messaging;
+using Lomolizer2.ViewModel;
 
 namespace Lomolizer2
 {
@@ -27,6 +29,12 @@ namespace Lomolizer2
         private void PhoneApplicationPage_Unloaded(object sender, RoutedEventArgs e)
         {
             Messenger.Default.Unregister<bool>(this, "can_adjust");
+        }
+
+        private void PhoneApplicationPage_BackKeyPress(object sender, CancelEventArgs e)
+        {
+            // The back key cancels a running job; the navigation back goes on.
+            ViewModelLocator.PhotoEditorStatic.BackKeyPressCommand.Execute(null);
         }
 
         private void AppBarApply_Click(object sender, EventArgs e)
