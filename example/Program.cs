@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Media.Imaging;
 using GalaSoft.MvvmLight.Messaging;
@@ -63,7 +64,10 @@ namespace Lomolizer2.Example
             Messenger.Default.Send("save_button_click");
             _ready.Wait();
             var library = Environment.GetEnvironmentVariable("MEDIA_LIBRARY");
-            Console.WriteLine("Saved picture: in {0}", String.IsNullOrEmpty(library) ? "the Pictures folder" : Path.GetFullPath(library));
+            if (String.IsNullOrEmpty(library))
+                library = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+            var saved = new DirectoryInfo(library).GetFiles("*.jpg").OrderBy(file => file.LastWriteTimeUtc).Last();
+            Console.WriteLine("Saved picture: {0}", saved.FullName);
         }
 
         private void OnCanAdjust(bool canAdjust)
