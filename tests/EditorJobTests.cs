@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
@@ -136,6 +137,32 @@ namespace Lomolizer2.Tests
         }
 
         [Fact]
+        public void OpeningAPhotoBeforeACancelledJobEndsShowsTheNewPhoto()
+        {
+            Open(MakeJpeg(600, 400));
+            var previous = SynchronizationContext.Current;
+            var uiThread = new UiThread();
+            SynchronizationContext.SetSynchronizationContext(uiThread);
+            try
+            {
+                Messenger.Default.Send("apply_button_click");
+                _editor.BackKeyPressCommand.Execute(null);
+                var message = new InitializePhotoMessage();
+                message.PhotoStream = MakeJpeg(300, 600);
+                message.OriginalFileName = "other.jpg";
+                Messenger.Default.Send(message);
+                uiThread.RunUntil(_ready);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+
+            Assert.Equal(225, _editor.Preview.PixelWidth);
+            Assert.Equal(450, _editor.Preview.PixelHeight);
+        }
+
+        [Fact]
         public void ActivateWithNothingSavedLeavesTheEditorAsItIs()
         {
             Messenger.Default.Send(new NavigationMessage(NavigationMessage.NavigationType.Activate));
@@ -164,6 +191,30 @@ namespace Lomolizer2.Tests
                 message.OriginalFileName = "photo.jpg";
                 Messenger.Default.Send(message);
                 WaitForJob();
+            }
+        }
+
+        /// <summary>
+        /// Holds what the worker posts back until the test runs it, as the phone's busy UI thread
+        /// does.
+        /// </summary>
+        private class UiThread : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> _posts = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                _posts.Add(() => callback(state));
+            }
+
+            public void RunUntil(SemaphoreSlim ready)
+            {
+                while (!ready.Wait(0))
+                {
+                    Action post;
+                    Assert.True(_posts.TryTake(out post, TimeSpan.FromSeconds(60)), "the editor's job did not end");
+                    post();
+                }
             }
         }
 

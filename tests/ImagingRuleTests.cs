@@ -131,7 +131,7 @@ namespace Lomolizer2.Tests
             Assert.Equal(255, filters.AddContrast(200, 50));
             Assert.Equal(127, filters.AddContrast(200, -100));
             Assert.Equal(110, filters.IncreaseValue(100, 10));
-            Assert.Equal(250, filters.IncreaseValue(245, 10));
+            Assert.Equal(255, filters.IncreaseValue(245, 10));
             Assert.Equal(90, filters.DecreaseValue(100, 10));
             Assert.Equal(0, filters.DecreaseValue(5, 10));
             Assert.Equal(new byte[] { 10, 20, 30, 77 }, filters.AddNoise(new byte[] { 10, 20, 30, 77 }, 0));

@@ -20,7 +20,7 @@ namespace Lomolizer2.ViewModel
 {
     /// <summary>
     /// Edits one photo: a 450-pixel preview is processed for display and a copy of up to 1200
-    /// pixels is processed and saved, both on a BackgroundWorker.
+    /// pixels is processed for saving, both on a BackgroundWorker; the copy is saved afterwards.
     /// </summary>
     public class PhotoEditorViewModel : ViewModelBase
     {
@@ -48,6 +48,7 @@ namespace Lomolizer2.ViewModel
         /// </summary>
         private bool _processingFlag;
         private bool _isInProgress;
+        private bool _restartPending;
 
         public RelayCommand BackKeyPressCommand
         {
@@ -319,7 +320,10 @@ namespace Lomolizer2.ViewModel
                 _worker.CancelAsync();
             }
 
+            // A job still waiting for a cancelled one to end is dropped too.
+            _restartPending = false;
             Preview = null;
+            RaisePropertyChanged("Preview");
         }
 
         private void Initialize()
@@ -359,7 +363,13 @@ namespace Lomolizer2.ViewModel
             _editedImage = new WriteableBitmap(_imageToEdit.PixelWidth, _imageToEdit.PixelHeight);
 
             IsInProgress = true;
-            // RunWorkerAsync throws if a job is still running.
+            // RunWorkerAsync throws if a job is still running, such as a cancelled one that has
+            // not ended yet, so the new job then starts when it ends.
+            if (_worker.IsBusy)
+            {
+                _restartPending = true;
+                return;
+            }
             _worker.RunWorkerAsync();
         }
         #endregion
@@ -432,26 +442,37 @@ namespace Lomolizer2.ViewModel
                 , Vignette
                 , ApplyVignette);
 
-            // A cancelled job is marked so for RunWorkerCompleted and saves nothing.
+            // A cancelled job is marked so for RunWorkerCompleted, which then saves nothing.
             e.Cancel = worker.CancellationPending;
-
-            // Saving runs on the worker thread too, so the UI is not blocked while the JPEG is
-            // written.
-            if (_processingFlag && !e.Cancel)
-            {
-                SaveToPictureLibrary();
-            }
         }
 
         void _worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // When the job fails or is cancelled, the previous preview stays and only the busy
-            // state is reset.
+            // The job asked for while this one was still running starts now, and this result is
+            // dropped.
+            if (_restartPending)
+            {
+                _restartPending = false;
+                _worker.RunWorkerAsync();
+                return;
+            }
+
+            // When the job fails or is cancelled, the previous preview stays; a failure is shown.
             if (e.Error == null && !e.Cancelled)
             {
                 if (_processingFlag)
                 {
-                    MessageBox.Show("编辑的照片已保存至媒体库!");
+                    // The phone lets only the UI thread, where this handler runs, read and encode
+                    // the bitmap, so the JPEG is saved here.
+                    try
+                    {
+                        SaveToPictureLibrary();
+                        MessageBox.Show("编辑的照片已保存至媒体库!");
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                    }
                 }
                 else
                 {
@@ -460,6 +481,10 @@ namespace Lomolizer2.ViewModel
                     // raised here.
                     RaisePropertyChanged("Preview");
                 }
+            }
+            else if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
             }
 
             IsInProgress = false;

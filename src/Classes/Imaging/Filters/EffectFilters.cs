@@ -37,11 +37,11 @@ namespace Lomolizer2.Classes.Imaging.Filters
         {
             int returnChannel = (int)PixelChannel;
 
-            //if overflows, decrease value
-            if ((((int)PixelChannel) + ValueToIncrease) < 250)
+            //if overflows, clamp to 255
+            if ((((int)PixelChannel) + ValueToIncrease) < 255)
             { returnChannel += ValueToIncrease; }
             else
-            { returnChannel = 250; }
+            { returnChannel = 255; }
 
             return (byte)returnChannel;
         }
