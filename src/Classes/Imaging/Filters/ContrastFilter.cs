@@ -19,7 +19,7 @@ namespace Lomolizer2.Classes.Imaging.Filters
 
             // Values are pushed away from 0.5 and then clamped; for example 200 becomes about 259
             // and is clipped to 255.
-            Result = (((Result - 0.5) * (Factor)) + 0.5) * 255.0;
+            Result = (((Result - 0.5) * Factor) + 0.5) * 255.0;
 
             if (Result > 255.0)
                 Result = 255.0;

@@ -21,7 +21,7 @@ namespace Lomolizer2.Classes.Imaging.Filters
     {
         public byte AddContrast(byte PixelChannel, double ContrastFactor)
         {
-            double Pixel = (double)PixelChannel / 255.0;
+            double Pixel = PixelChannel / 255.0;
             // A slider value from -100 to 100 maps to a factor of 0 to 2, which is then squared.
             // For example, 50 gives 1.5² = 2.25, while -100 gives 0, turning every channel to
             // mid-grey (127).
@@ -35,10 +35,10 @@ namespace Lomolizer2.Classes.Imaging.Filters
 
         public byte IncreaseValue(byte PixelChannel, int ValueToIncrease)
         {
-            int returnChannel = (int)PixelChannel;
+            int returnChannel = PixelChannel;
 
             //if overflows, clamp to 255
-            if ((((int)PixelChannel) + ValueToIncrease) < 255)
+            if (PixelChannel + ValueToIncrease < 255)
             { returnChannel += ValueToIncrease; }
             else
             { returnChannel = 255; }
@@ -48,10 +48,10 @@ namespace Lomolizer2.Classes.Imaging.Filters
 
         public byte DecreaseValue(byte PixelChannel, int ValueToDecrease)
         {
-            int returnChannel = (int)PixelChannel;
+            int returnChannel = PixelChannel;
 
             //if underflows, clamp to zero
-            if ((((int)PixelChannel) - ValueToDecrease) > 0)
+            if (PixelChannel - ValueToDecrease > 0)
             { returnChannel -= ValueToDecrease; }
             else
             { returnChannel = 0; }
@@ -64,7 +64,7 @@ namespace Lomolizer2.Classes.Imaging.Filters
         {
             // The upper bound of Next is exclusive, so the + 1 makes the range symmetric: -N to N
             // inclusive.
-            int pixelValue = (int)PixelChannel + (int)_Random.Next(-NoiseFactor, NoiseFactor + 1);
+            int pixelValue = PixelChannel + _Random.Next(-NoiseFactor, NoiseFactor + 1);
            
             pixelValue = (pixelValue > 255) ? 255 : pixelValue;
             pixelValue = (pixelValue < 0) ? 0 : pixelValue;
@@ -77,14 +77,12 @@ namespace Lomolizer2.Classes.Imaging.Filters
         /// </summary>
         public byte[] AddNoise(byte[] Pixel, int NoiseFactor)
         {
-            byte[] Pixels = Pixel;
-
             for (int i = 0; i < 3; i++)
             {
-                Pixels[i] = AddNoise(Pixel[i], NoiseFactor);
+                Pixel[i] = AddNoise(Pixel[i], NoiseFactor);
             }
 
-            return Pixels;
+            return Pixel;
         }
 
         public byte AddVignette(byte Pixel, double MaxDistance, double CurrentDistance)
@@ -105,14 +103,12 @@ namespace Lomolizer2.Classes.Imaging.Filters
         /// </summary>
         public byte[] AddVignette(byte[] Pixel, double MaxDistance, double CurrentDistance)
         {
-            byte[] Pixels = Pixel;
-
             for (int i = 0; i < 3; i++)
             {
-                Pixels[i] = AddVignette(Pixel[i], MaxDistance, CurrentDistance);
+                Pixel[i] = AddVignette(Pixel[i], MaxDistance, CurrentDistance);
             }
 
-            return Pixels;
+            return Pixel;
         }
     }
 }

@@ -30,8 +30,7 @@ namespace Lomolizer2.Classes.Imaging.Filters
             }
             // A channel of 200 at scale 0.5 gives 100; the result always fits in a byte because
             // the scale lies between 0 and 1.
-            byte ret = (byte)(((int)PixelByte) * scale);
-            return ret;
+            return (byte)(PixelByte * scale);
         }
 
         private int GetDistanceSquared(int X1, int Y1, int X2, int Y2)

@@ -28,9 +28,9 @@ namespace Lomolizer2.Classes.Imaging.Utils
         {
             AlphaChannel = PixelByte[3];
 
-            double r = ((double)PixelByte[2] / 255.0);
-            double g = ((double)PixelByte[1] / 255.0);
-            double b = ((double)PixelByte[0] / 255.0);
+            double r = PixelByte[2] / 255.0;
+            double g = PixelByte[1] / 255.0;
+            double b = PixelByte[0] / 255.0;
             double max = Math.Max(r, Math.Max(g, b));
 	        double min = Math.Min(r, Math.Min(g, b));
 
