@@ -46,7 +46,7 @@ namespace Lomolizer2.ViewModel
         /// True when the running job saves to the media library, false when it only updates the
         /// preview.
         /// </summary>
-        private bool _processingFlag;
+        private bool _saveWhenDone;
         private bool _isInProgress;
         private bool _restartPending;
 
@@ -340,7 +340,7 @@ namespace Lomolizer2.ViewModel
         {
             // The preview job edits the thumbnail in place of the full image.
             _imageToEdit = _resizedOriginal;
-            _processingFlag = false;
+            _saveWhenDone = false;
             AdjustImage();
         }
 
@@ -352,7 +352,7 @@ namespace Lomolizer2.ViewModel
             // 1200x1200 seems to be a max limit for WP 7.1
             var newSize = GetResizedDimension(1200, _fullsizedOriginal.PixelWidth, _fullsizedOriginal.PixelHeight);
             _imageToEdit = _fullsizedOriginal.Resize(newSize[0], newSize[1], WriteableBitmapExtensions.Interpolation.Bilinear);
-            _processingFlag = true;
+            _saveWhenDone = true;
             AdjustImage();
         }
 
@@ -460,7 +460,7 @@ namespace Lomolizer2.ViewModel
             // When the job fails or is cancelled, the previous preview stays; a failure is shown.
             if (e.Error == null && !e.Cancelled)
             {
-                if (_processingFlag)
+                if (_saveWhenDone)
                 {
                     // The phone lets only the UI thread, where this handler runs, read and encode
                     // the bitmap, so the JPEG is saved here.

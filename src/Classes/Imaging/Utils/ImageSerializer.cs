@@ -56,22 +56,22 @@ namespace Lomolizer2.Classes.Imaging.Utils
 
             byte[] ret = new byte[size];
 
-            long num = 0;
+            long index = 0;
             // Dividing by 256 keeps the high byte and the remainder keeps the low byte, so a width
             // of 1200 is stored as 4 and 176.
-            ret[num++] = (byte)((bitmap.PixelWidth / 256) & 0xff);
-            ret[num++] = (byte)((bitmap.PixelWidth % 256) & 0xff);
-            ret[num++] = (byte)((bitmap.PixelHeight / 256) & 0xff);
-            ret[num++] = (byte)((bitmap.PixelHeight % 256) & 0xff);
+            ret[index++] = (byte)((bitmap.PixelWidth / 256) & 0xff);
+            ret[index++] = (byte)((bitmap.PixelWidth % 256) & 0xff);
+            ret[index++] = (byte)((bitmap.PixelHeight / 256) & 0xff);
+            ret[index++] = (byte)((bitmap.PixelHeight % 256) & 0xff);
 
             for (int i = 0; i < npixels; i++)
             {
                 // Each pixel is split most significant byte first, which matches the order
                 // ByteArrayToWriteableBitmap reads back.
-                ret[num++] = (byte)((bitmap.Pixels[i] >> 24) & 0xff);
-                ret[num++] = (byte)((bitmap.Pixels[i] >> 16) & 0xff);
-                ret[num++] = (byte)((bitmap.Pixels[i] >> 8) & 0xff);
-                ret[num++] = (byte)(bitmap.Pixels[i] & 0xff);
+                ret[index++] = (byte)((bitmap.Pixels[i] >> 24) & 0xff);
+                ret[index++] = (byte)((bitmap.Pixels[i] >> 16) & 0xff);
+                ret[index++] = (byte)((bitmap.Pixels[i] >> 8) & 0xff);
+                ret[index++] = (byte)(bitmap.Pixels[i] & 0xff);
             }
 
             return ret;
